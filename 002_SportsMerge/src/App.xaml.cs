@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SportsMerge
+{
+    public partial class App : Application
+    {
+    }
+}
