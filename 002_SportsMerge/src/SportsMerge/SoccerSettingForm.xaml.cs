@@ -83,7 +83,7 @@ namespace SportsMerge
             cmb_sm.SelectedValue = 0;
             cmb_em.SelectedValue = 90;
 
-            this.DataContext = this;
+            Loaded += (s, e) => this.DataContext = this;
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)

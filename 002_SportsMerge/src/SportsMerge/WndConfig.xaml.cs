@@ -86,7 +86,7 @@ namespace SportsMerge
             }
             cmbSerialB.SelectedIndex = 1;
 
-            this.DataContext = this;
+            Loaded += (s, e) => this.DataContext = this;
         }
 
         private void OnOK(object sender, RoutedEventArgs e)

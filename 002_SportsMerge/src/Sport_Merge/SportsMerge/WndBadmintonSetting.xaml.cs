@@ -68,7 +68,7 @@ namespace SportsMerge
                 cmb_serialPort.SelectedIndex = 0;
             }
 
-            DataContext = this;
+            Loaded += (s, e) => DataContext = this;
         }
 
         private void Setting_OK(object sender, RoutedEventArgs e)
