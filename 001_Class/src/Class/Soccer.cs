@@ -433,25 +433,25 @@ namespace LibSports
                     break;
                 case 5:                
                     homeExtraFScore++;
-                    homeExtraScore++;
+                    homeExtraScore = Math.Max(homeExtraFScore, 0) + Math.Max(homeExtraSScore, 0);
                     OnPropertyChanged("HOME_EXTRASCORE");
                     OnPropertyChanged("HOME_TOTAL");
                     break;
                 case 6:                
                     awayExtraFScore++;
-                    awayExtraScore++;
+                    awayExtraScore = Math.Max(awayExtraFScore, 0) + Math.Max(awayExtraSScore, 0);
                     OnPropertyChanged("AWAY_EXTRASCORE");
                     OnPropertyChanged("AWAY_TOTAL");
                     break;
                 case 8:
                     homeExtraSScore++;
-                    homeExtraScore++;
+                    homeExtraScore = Math.Max(homeExtraFScore, 0) + Math.Max(homeExtraSScore, 0);
                     OnPropertyChanged("HOME_EXTRASCORE");
                     OnPropertyChanged("HOME_TOTAL");
                     break;
                 case 9:
                     awayExtraSScore++;
-                    awayExtraScore++;
+                    awayExtraScore = Math.Max(awayExtraFScore, 0) + Math.Max(awayExtraSScore, 0);
                     OnPropertyChanged("AWAY_EXTRASCORE");
                     OnPropertyChanged("AWAY_TOTAL");
                     break;

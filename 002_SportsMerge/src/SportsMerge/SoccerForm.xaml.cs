@@ -95,7 +95,15 @@ namespace SportsMerge
             data.Add(checksum);
             data.Add(0x03);
             byte[] sendPacket = data.ToArray();
-            serialPort.Write(sendPacket, 0, sendPacket.Length);
+            try
+            {
+                serialPort.Write(sendPacket, 0, sendPacket.Length);
+            }
+            catch(Exception ed)
+            {
+                serialPort = null;
+                MessageBox.Show(this, ed.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
         }
 
         protected void PortOpen()

@@ -787,7 +787,7 @@ namespace LibSports
         {
             play_turn = turn;
             int round = PLAY_ROUND;
-            for(int i = 0; i< turn; i++)
+            for(int i = 0; i<= turn; i++)
             {
                 int idx = (i / 2);
                 if(i%2==0)
@@ -921,6 +921,7 @@ namespace LibSports
             strike_count = 0;
             if (out_count > 0)
                 out_count--;
+            update_ballcount();
         }
         public void Ball_Plus(int away)
         {

@@ -29,6 +29,7 @@ namespace SportsMerge
             InitializeComponent();
 
             baseball = new Baseball("baseball.config");
+            B = new[] { 4800, 9600, 19200, 38400, 57600, 115200 }[baseball.BaudIdx];
             PortOpen();
 
             timer.Interval = TimeSpan.FromMilliseconds(500);
@@ -86,7 +87,15 @@ namespace SportsMerge
 
             byte[] bytes = pkt.ToArray();
 
-            serialPort.Write(bytes, 0, bytes.Length);
+            try
+            {
+                serialPort.Write(bytes, 0, bytes.Length);
+            }
+            catch (Exception ex)
+            {
+                serialPort = null;
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
         }
 
         protected void PortOpen()

@@ -49,7 +49,15 @@ namespace SportsMerge
             if (timeCount > 0 && timeCount-- > 0 && (timeCount % 2) == 0)
             {
                 var timedata = BM.GetTimeData();
-                serialPort.Write(timedata, 0, timedata.Length);
+                try
+                {
+                    serialPort.Write(timedata, 0, timedata.Length);
+                }
+                catch (Exception ex)
+                {
+                    serialPort = null;
+                    MessageBox.Show(this, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
                 return;
             }
 
@@ -94,7 +102,15 @@ namespace SportsMerge
             sendata.Add(0x03);
 
             var buffer = sendata.ToArray();
-            serialPort.Write(buffer, 0, buffer.Length);
+            try
+            {
+                serialPort.Write(buffer, 0, buffer.Length);
+            }
+            catch (Exception ex)
+            {
+                serialPort = null;
+                MessageBox.Show(this, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void Setting_Click(object sender, RoutedEventArgs e)

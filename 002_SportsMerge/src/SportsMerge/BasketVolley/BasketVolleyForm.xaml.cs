@@ -133,7 +133,17 @@ namespace SportsMerge
 
 			// send to multiple port..
 			foreach (var sp in SP)
-				sp.Write(packet, 0, packet.Length);
+			{
+				try
+				{
+					sp.Write(packet, 0, packet.Length);
+				}
+				catch (Exception ee)
+				{
+					SP[Array.IndexOf(SP, sp)] = null;
+					MessageBox.Show(this, ee.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+				}
+			}
 		}
 
 		private void OnTimeEnd(object sender, EventArgs e)
