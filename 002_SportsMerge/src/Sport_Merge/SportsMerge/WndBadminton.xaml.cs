@@ -49,15 +49,7 @@ namespace SportsMerge
             if (timeCount > 0 && timeCount-- > 0 && (timeCount % 2) == 0)
             {
                 var timedata = BM.GetTimeData();
-                try
-                {
-                    serialPort.Write(timedata, 0, timedata.Length);
-                }
-                catch (Exception ex)
-                {
-                    serialPort = null;
-                    MessageBox.Show(this, ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-                }
+                PortWrite(timedata);
                 return;
             }
 
@@ -102,6 +94,11 @@ namespace SportsMerge
             sendata.Add(0x03);
 
             var buffer = sendata.ToArray();
+            PortWrite(buffer);
+        }
+
+        private void PortWrite(byte[] buffer)
+        {
             try
             {
                 serialPort.Write(buffer, 0, buffer.Length);
