@@ -499,7 +499,7 @@ namespace LibSports
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(v));
         }
-        public void PropertyChangedqwer()
+        public void ColorPropertyChanged()
         {
             OnPropertyChanged("HOMETEAM_COLOR");
             OnPropertyChanged("TIME_COLOR");

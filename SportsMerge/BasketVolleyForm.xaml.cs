@@ -19,13 +19,13 @@ namespace SportsMerge
 		private BasketVolleyBall sports;
 
 		public SerialPort[] SP;
-		private int B { get; set; }
+		private int BaudRate { get; set; }
 		private int state;
 		private int portIdx;
 		Dictionary<string, int> foulDic = new Dictionary<string, int>();
 		public List<string> StringSP = new List<string>();
 		private DispatcherTimer timer;
-		private bool TC = true;
+		private bool timeStopped = true;
 
 		public BasketVolleyForm()
 		{
@@ -156,7 +156,7 @@ namespace SportsMerge
 					btn_setting.IsEnabled = true;
 					btn_reset.IsEnabled = true;
 					btn_foul.IsEnabled = true;
-					TC = true;
+					timeStopped = true;
 					sports.Btimestop = false;
 					sports.VIOLATION = 24;
 
@@ -256,7 +256,7 @@ namespace SportsMerge
 
 			if (form.ShowDialog() == true)
 			{
-				B = form.B;
+				BaudRate = form.BaudRate;
 				sports.BaudIdx = form.BaudIdx;
 				state = form.state;
 				sports.HOME_NAME = form.home_name;
@@ -279,7 +279,7 @@ namespace SportsMerge
 				sports.VhomeSetScoreIdx = form.HOMEVSETSCOREIDX;
 				sports.VawaySetScoreIdx = form.AWAYVSETSCOREIDX;
 
-                sports.PropertyChangedqwer();
+				sports.ColorPropertyChanged();
 
 				sports.fontHomeName = form.FONTHOMENAME;
 				sports.fontTime = form.FONTTIME;
@@ -327,7 +327,7 @@ namespace SportsMerge
 
 				sports.StringSP = form.StringSP;
 
-				PortPoen();
+				PortOpen();
 
 				if (state == 1)
 				{
@@ -344,7 +344,7 @@ namespace SportsMerge
 				sports.away_Jtime = 0;
 			}
 		}
-		private void PortPoen()
+		private void PortOpen()
 		{
 			try
 			{
@@ -362,7 +362,7 @@ namespace SportsMerge
 				for (int i = 0; i < StringSP.Count; i++)
 				{
 					SP[i] = new SerialPort();
-					SP[i].BaudRate = B;
+					SP[i].BaudRate = BaudRate;
 					SP[i].DataBits = 8;
 					SP[i].Parity = Parity.None;
 					SP[i].StopBits = StopBits.One;
@@ -376,7 +376,7 @@ namespace SportsMerge
 				MessageBox.Show(this, ee.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 
 				StringSP.RemoveAt(portIdx);
-				PortPoen();
+				PortOpen();
 			}
 		}
 
@@ -432,7 +432,7 @@ namespace SportsMerge
 					if (elem.Tag.ToString() == "1" || elem.Tag.ToString() == "2")
 					{
 						if (state == 1) return;
-						AttackC(int.Parse(elem.Tag.ToString()));
+						AttackChange(int.Parse(elem.Tag.ToString()));
 					}
 
 					sports.ScorePlus(int.Parse(elem.Tag.ToString()));
@@ -456,7 +456,7 @@ namespace SportsMerge
 			}
 		}
 
-		private void AttackC(int v)
+		private void AttackChange(int v)
 		{
 			if (state == 1)
 			{
@@ -524,7 +524,7 @@ namespace SportsMerge
 					return;
 				}
 
-				AttackC(int.Parse(elem.Tag.ToString()));
+				AttackChange(int.Parse(elem.Tag.ToString()));
 
 				btn_Change();
 			}
@@ -664,25 +664,25 @@ namespace SportsMerge
 
 		private void TimeStart_Click(object sender, RoutedEventArgs e)
 		{
-			if (TC == true)
+			if (timeStopped == true)
 			{
 				btn_timeStart.Content = "시간정지\n    (F3)";
 				btn_setting.IsEnabled = false;
 				btn_reset.IsEnabled = false;
 				btn_violation.IsEnabled = true;
-				TC = false;
+				timeStopped = false;
 
 				sports.TimeStart();
 
 			}
 
-			else if (TC == false)
+			else if (timeStopped == false)
 			{
 				btn_timeStart.Content = "시간시작\n    (F3)";
 				btn_setting.IsEnabled = true;
 				btn_reset.IsEnabled = true;
 				btn_violation.IsEnabled = false;
-				TC = true;
+				timeStopped = true;
 
 				sports.timerStop();
 			}
@@ -766,7 +766,7 @@ namespace SportsMerge
 				sports.VIOLATION = 24;
 		}
 
-		private void btn_FoluP(object sender, RoutedEventArgs e)
+		private void btn_FoulP(object sender, RoutedEventArgs e)
 		{
 			if
 				(
@@ -862,7 +862,7 @@ namespace SportsMerge
 			}
 		}
 
-		private void btn_FoluM(object sender, RoutedEventArgs e)
+		private void btn_FoulM(object sender, RoutedEventArgs e)
 		{
 
 			if

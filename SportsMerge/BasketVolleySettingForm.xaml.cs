@@ -10,7 +10,7 @@ namespace SportsMerge
 		public string home_name { get; set; }
 		public string away_name { get; set; }
 		public int state { get; set; }
-		public int B { get; set; }
+		public int BaudRate { get; set; }
 		public int BaudIdx { get; set; }
 		public int maxMinit { get; set; }
 		public List<string> StringSP { get; set; }
@@ -96,7 +96,7 @@ namespace SportsMerge
 			Loaded += (s, e) => DataContext = this;
 		}
 
-		private void Button_Click(object sender, RoutedEventArgs e)
+		private void Setting_OK(object sender, RoutedEventArgs e)
 		{
 			if (rdo_basket.IsChecked != true && rdo_volley.IsChecked != true)
 			{
@@ -114,7 +114,7 @@ namespace SportsMerge
 			home_name = txt_home.Text;
 			away_name = txt_away.Text;
 			StringSP = lst_port.SelectedItems.Cast<string>().ToList();
-			B = int.Parse(cmb_baud.Text);
+			BaudRate = int.Parse(cmb_baud.Text);
 			BaudIdx = cmb_baud.SelectedIndex;
 			maxMinit = (int)cmb_minit.SelectedItem;
 			DialogResult = true;

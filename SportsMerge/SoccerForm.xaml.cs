@@ -23,7 +23,7 @@ namespace SportsMerge
         private int second { get; set; }
         private int baud { get; set; }
         private string timeV { get; set; }
-        private bool TC = true;
+        private bool timeStopped = true;
         public SoccerForm()
         {
             InitializeComponent();
@@ -180,7 +180,7 @@ namespace SportsMerge
         {
             timer1.Interval = TimeSpan.FromMilliseconds(100);
             timer1.Tick += Timer_Tick1;
-            if (TC)
+            if (timeStopped)
             {
                 dt = DateTime.Now;
                 txt_timestart.Text = "시간정지";
@@ -188,7 +188,7 @@ namespace SportsMerge
                 btn_class.IsEnabled = false;
                 btn_reset.IsEnabled = false;
                 btn_reset.IsEnabled = false;
-                TC = false;
+                timeStopped = false;
                 timer1.Start();
             }
             else
@@ -198,7 +198,7 @@ namespace SportsMerge
                 btn_class.IsEnabled = true;
                 btn_reset.IsEnabled = true;
                 btn_reset.IsEnabled = true;
-                TC = true;
+                timeStopped = true;
                 timer1.Stop();
             }
         }
@@ -223,7 +223,7 @@ namespace SportsMerge
                         btn_reset.IsEnabled = true;
                         btn_timestart.IsEnabled = false;
                         txt_timestart.Text = "시간시작";
-                        TC = true;
+                        timeStopped = true;
                     }
                 }
                 timeSetting();

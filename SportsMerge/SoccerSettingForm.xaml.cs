@@ -86,7 +86,7 @@ namespace SportsMerge
             Loaded += (s, e) => this.DataContext = this;
         }
 
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void Setting_OK(object sender, RoutedEventArgs e)
         {
             if (string.IsNullOrEmpty(txt_ClassName.Text) ||
                 string.IsNullOrEmpty(txt_HomeTeam.Text) ||
@@ -133,7 +133,7 @@ namespace SportsMerge
             Close();
         }
 
-        private void Button_Click2(object sender, RoutedEventArgs e)
+        private void Setting_Cancel(object sender, RoutedEventArgs e)
         {
             Close();
         }

@@ -93,7 +93,7 @@ namespace SportsMerge
             Close();
         }
 
-        private void Button_Click2(object sender, RoutedEventArgs e)
+        private void Setting_Cancel(object sender, RoutedEventArgs e)
         {
             Close();
         }

@@ -22,14 +22,14 @@ namespace SportsMerge
         Baseball baseball;
         SerialPort serialPort;
         DispatcherTimer timer = new DispatcherTimer();
-        int B = 9600;
+        int baudRate = 9600;
 
         public WndBaseball()
         {
             InitializeComponent();
 
             baseball = new Baseball("baseball.config");
-            B = new[] { 4800, 9600, 19200, 38400, 57600, 115200 }[baseball.BaudIdx];
+            baudRate = new[] { 4800, 9600, 19200, 38400, 57600, 115200 }[baseball.BaudIdx];
             PortOpen();
 
             timer.Interval = TimeSpan.FromMilliseconds(500);
@@ -111,7 +111,7 @@ namespace SportsMerge
             if (string.IsNullOrEmpty(baseball.SerialPort))
                 return;
 
-            serialPort.BaudRate = B;
+            serialPort.BaudRate = baudRate;
             serialPort.DataBits = 8;
             serialPort.Parity = Parity.None;
             serialPort.StopBits = StopBits.One;
@@ -348,7 +348,7 @@ namespace SportsMerge
                 baseball.ResetTurn();
 
                 baseball.SerialPort = dlg.Port;
-                B = dlg.B;
+                baudRate = dlg.BaudRate;
                 baseball.BaudIdx = dlg.BaudIdx;
                 PortOpen();
                 baseball.HOME_NAME = dlg.HomeTeamName;

@@ -22,7 +22,7 @@ namespace SportsMerge
         public string AwayPitcher { get; set; }
 
         public int BaudIdx { get; set; }
-        public int B { get; set; }
+        public int BaudRate { get; set; }
         public int Baud
         {
             set
@@ -95,7 +95,7 @@ namespace SportsMerge
             {
                 serial_port = cmbSerialPort.SelectedValue.ToString();
             }
-            B = Int32.Parse(cmbSerialB.Text);
+            BaudRate = Int32.Parse(cmbSerialB.Text);
 
             //baudIdxには選択した順番が入ります。
             BaudIdx = cmbSerialB.SelectedIndex;
