@@ -477,7 +477,7 @@ namespace LibSports
             ret.Add((byte)time_color);
             foreach (var d in ret)
                 csum += d;
-            ret.Add((byte)csum);
+            ret.Add(csum);
             ret.Insert(0, 0xaa);
 
             return ret.ToArray();

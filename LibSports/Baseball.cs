@@ -321,7 +321,6 @@ namespace LibSports
             if (str == null)
                 str = string.Empty;
             byte[] eb = Encoding.Unicode.GetBytes(str.Substring(0, Math.Min(str.Length, size / 2)));
-            string dd = Encoding.Unicode.GetString(eb);
             Array.Copy(eb, bytes, Math.Min(eb.Length, bytes.Length));
             return bytes;
         }
@@ -344,9 +343,9 @@ namespace LibSports
                 packet.Add((byte)awayHCountC);
                 packet.Add((byte)awayECountC);
                 packet.Add((byte)awayBCountC);
-                packet.Add((byte)(0)); //reserve
-                packet.Add((byte)(0));
-                packet.Add((byte)(0));
+                packet.Add(0); //reserve
+                packet.Add(0);
+                packet.Add(0);
 
                 //home team
                 packet.AddRange(BitConverter.GetBytes((HOME_TURN ? 1 : 0)));
@@ -362,9 +361,9 @@ namespace LibSports
                 packet.Add((byte)homeHCountC);
                 packet.Add((byte)homeECountC);
                 packet.Add((byte)homeBCountC);
-                packet.Add((byte)(0)); //reserve
-                packet.Add((byte)(0));
-                packet.Add((byte)(0));
+                packet.Add(0); //reserve
+                packet.Add(0);
+                packet.Add(0);
 
                 //player
                 packet.AddRange(BitConverter.GetBytes(playidx(away_player)));
@@ -408,8 +407,8 @@ namespace LibSports
                 packet.Add((byte)attackC);
                 packet.Add((byte)nowinningC);
 
-                packet.Add((byte)(0)); //reserve
-                packet.Add((byte)(0));
+                packet.Add(0); //reserve
+                packet.Add(0);
 
                 return packet.ToArray();
             }

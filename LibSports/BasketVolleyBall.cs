@@ -735,7 +735,6 @@ namespace LibSports
 
             // 5글자 까지만 표시
             var tem = Encoding.Unicode.GetBytes(str.Substring(0, Math.Min(str.Length, 5)));
-            var dcoed = Encoding.Unicode.GetString(tem);
             Array.Copy(tem, full, Math.Min(tem.Length, full.Length));
             return full;
         }

@@ -82,17 +82,16 @@ namespace SportsMerge
 				}
 			}
 
-			var currentState = this.state;
 			var packets = new List<byte>();
 			byte chksum = 0;
 
-			byte[] data = sports.Packet(currentState);
+			byte[] data = sports.Packet(state);
 
-			packets.Add((byte)0x02);
-			if (currentState == 1)
-				packets.Add((byte)0x92);
-			else if (currentState == 2)
-				packets.Add((byte)0x93);	
+			packets.Add(0x02);
+			if (state == 1)
+				packets.Add(0x92);
+			else if (state == 2)
+				packets.Add(0x93);	
 
 			byte[] guidArr = Guid.NewGuid().ToByteArray();
 
@@ -127,7 +126,7 @@ namespace SportsMerge
 				chksum += p;
 
 			packets.Add(chksum);
-			packets.Add((byte)0x03);
+			packets.Add(0x03);
 
 			var packet = packets.ToArray();
 
@@ -705,15 +704,15 @@ namespace SportsMerge
 						var packets = new List<byte>();
 						byte chksum = 0;
 
-						packets.Add((byte)0x02);
-						packets.Add((byte)0xA0);
+						packets.Add(0x02);
+						packets.Add(0xA0);
 						packets.AddRange(BitConverter.GetBytes((short)0));
 
 						foreach (var p in packets)
 							chksum += p;
 
 						packets.Add(chksum);
-						packets.Add((byte)0x03);
+						packets.Add(0x03);
 						var packet = packets.ToArray();
 
 						SP[i].Write(packet, 0, packet.Length);
@@ -1046,7 +1045,7 @@ namespace SportsMerge
 		}
 		private void Key_Down(object sender, KeyEventArgs e)
 		{
-			if (!(34 <= (int)e.Key && 43 >= (int)e.Key || 74 <= (int)e.Key && 83 >= (int)e.Key))
+			if (!(Key.D0 <= e.Key && Key.D9 >= e.Key || Key.NumPad0 <= e.Key && Key.NumPad9 >= e.Key))
 			{
 				if (e.Key != Key.Back)
 				{
