@@ -189,7 +189,7 @@ namespace SportsMerge
 
 			pnl_Left.Visibility = Visibility.Visible;
 			pnl_Center.Visibility = Visibility.Visible;
-			pnl_rigth.Visibility = Visibility.Visible;
+			pnl_right.Visibility = Visibility.Visible;
 
 			btn_set.IsEnabled = false;
 			btn_violation.IsEnabled = false;
@@ -202,7 +202,7 @@ namespace SportsMerge
 
 			pnl_Left.Visibility = Visibility.Hidden;
 			pnl_Center.Visibility = Visibility.Hidden;
-			pnl_rigth.Visibility = Visibility.Hidden;
+			pnl_right.Visibility = Visibility.Hidden;
 
 			btn_set.IsEnabled = true;
 
