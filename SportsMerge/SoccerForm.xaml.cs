@@ -34,6 +34,7 @@ namespace SportsMerge
             timer.Interval = TimeSpan.FromMilliseconds(300);
             timer.Tick += Timer_Tick;
             timer.Start();
+            timer1.Tick += Timer_Tick1;
 
             DataContext = soccer;
             btn_timestart.IsEnabled = false;
@@ -179,7 +180,6 @@ namespace SportsMerge
         private void Btn_timestart_Click(object sender, RoutedEventArgs e)
         {
             timer1.Interval = TimeSpan.FromMilliseconds(100);
-            timer1.Tick += Timer_Tick1;
             if (timeStopped)
             {
                 dt = DateTime.Now;
