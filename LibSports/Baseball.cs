@@ -426,12 +426,12 @@ namespace LibSports
             thBlink = new Thread(() => {
                 while (thBlinkRun)
                 {
-                    if (LED_Hit_Timer <= DateTime.Now && Hit_Notify)
+                    if (Hit_Notify && LED_Hit_Timer <= DateTime.Now)
                     {
                         OnPropertyChanged("HIT_LED");
                         Hit_Notify = false;
                     }
-                    if (LED_Error_Timer <= DateTime.Now && Error_Notify)
+                    if (Error_Notify && LED_Error_Timer <= DateTime.Now)
                     {
                         OnPropertyChanged("ERROR_LED");
                         Error_Notify = false;
@@ -827,7 +827,7 @@ namespace LibSports
 
             if (AWAY_TURN)
             {
-                if (away_score[(round)] >= 0)
+                if (away_score[(round)] > 0)
                 {
                     away_score[(round)]--;
                     OnPropertyChanged($"AWAY_SCORE_{round + 1}");
@@ -836,7 +836,7 @@ namespace LibSports
             }
             else
             {
-                if (home_score[round] >= 0)
+                if (home_score[round] > 0)
                 {
                     home_score[round]--;
                     OnPropertyChanged($"HOME_SCORE_{round + 1}");
@@ -952,8 +952,8 @@ namespace LibSports
         private DateTime LED_Hit_Timer;
         public void Hit()
         {
-            Hit_Notify = true;
             LED_Hit_Timer = DateTime.Now + TimeSpan.FromSeconds(LED_SHOW_SEC);
+            Hit_Notify = true;
             ball_count = 0;
             strike_count = 0;
             NextPlayer();
@@ -998,8 +998,8 @@ namespace LibSports
         private DateTime LED_Error_Timer;
         public void Error()
         {
-            Error_Notify = true;
             LED_Error_Timer = DateTime.Now + TimeSpan.FromSeconds(LED_SHOW_SEC);
+            Error_Notify = true;
             update_ballcount();
             if (AWAY_TURN) //away team error
             {

@@ -122,7 +122,7 @@ namespace LibSports
             get => home_foul;
             set
             {
-                home_foul = value;
+                home_foul = Math.Max(value, 0);
                 OnPropertyChanged("HOME_FOUL");
             }
         }
@@ -136,7 +136,7 @@ namespace LibSports
             get => away_foul;
             set
             {
-                away_foul = value;
+                away_foul = Math.Max(value, 0);
                 OnPropertyChanged("AWAY_FOUL");
             }
         }

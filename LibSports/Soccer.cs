@@ -510,14 +510,14 @@ namespace LibSports
                     OnPropertyChanged("AWAY_TOTAL");
                     break;
                 case 8:
-                    homeExtraSScore--;
-                    homeExtraScore--;
+                    if (homeExtraSScore > 0) homeExtraSScore--;
+                    homeExtraScore = Math.Max(homeExtraFScore, 0) + Math.Max(homeExtraSScore, 0);
                     OnPropertyChanged("HOME_EXTRASCORE");
                     OnPropertyChanged("HOME_TOTAL");
                     break;
                 case 9:
-                    awayExtraSScore--;
-                    awayExtraScore--;
+                    if (awayExtraSScore > 0) awayExtraSScore--;
+                    awayExtraScore = Math.Max(awayExtraFScore, 0) + Math.Max(awayExtraSScore, 0);
                     OnPropertyChanged("AWAY_EXTRASCORE");
                     OnPropertyChanged("AWAY_TOTAL");
                     break;
